@@ -11,7 +11,6 @@ using Core.Lib.UserControls.MessageWindowServices;
 using Core.Lib.UsageAnalytics;
 using Core.Lib.Utils;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.PubSubEvents;
 using Microsoft.Practices.Prism.Regions;
 using Printing.View;
 
