@@ -45,3 +45,11 @@ namespace Microsoft.Practices.Prism.Regions
         public IList<Region> Regions { get; } = new List<Region>();
     }
 }
+
+namespace Microsoft.Practices.Prism.Modularity
+{
+    public interface IModule
+    {
+        void Initialize();
+    }
+}

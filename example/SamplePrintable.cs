@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using System.Windows.Media;
+using Core.Lib.Interface;
+
+namespace Example
+{
+    /// <summary>
+    /// The example's printable: two pages, each the chosen template filled with its text and the note.
+    /// </summary>
+    public class SamplePrintable : IPrintable
+    {
+        public List<Visual> GetVisuals(Size pagePrintableArea, string templateFilePath, string customData)
+        {
+            var pages = new List<Visual>();
+            for (var number = 1; number <= 2; number++)
+            {
+                FrameworkElement page;
+                using (var template = File.OpenRead(templateFilePath))
+                    page = (FrameworkElement)XamlReader.Load(template);
+                ((ContentControl)page.FindName("PageContent")).Content = "Sample page " + number;
+                ((TextBlock)page.FindName("Note")).Text = customData;
+                page.Measure(pagePrintableArea);
+                page.Arrange(new Rect(pagePrintableArea));
+                page.UpdateLayout();
+                pages.Add(page);
+            }
+            return pages;
+        }
+    }
+}
