@@ -32,11 +32,13 @@ namespace Printing.ViewModel
 
 		public static readonly DependencyProperty PreviewScaleXProp =
 			DependencyProperty.Register("PreviewScaleX",
-				typeof(double), typeof(double));
+				typeof(double), typeof(PrintDialogVm),
+				new UIPropertyMetadata(1.0));
 
 		public static readonly DependencyProperty PreviewScaleYProp =
 			DependencyProperty.Register("PreviewScaleY",
-				typeof(double), typeof(double));
+				typeof(double), typeof(PrintDialogVm),
+				new UIPropertyMetadata(1.0));
 
 		public static readonly DependencyProperty PrinterNameProperty =
 			DependencyProperty.Register("PrinterName", typeof(string),
@@ -280,7 +282,7 @@ namespace Printing.ViewModel
 			// unchanged.
 			if(result == null || result == false) return;
 
-			PrinterName = printDialog.PrintQueue.Name;
+			UpdatePrinterSettings();
 		}
 
 		private static void CustomDataChanged(object o, DependencyPropertyChangedEventArgs r)
