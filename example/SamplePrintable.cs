@@ -16,11 +16,10 @@ namespace Example
         public List<Visual> GetVisuals(Size pagePrintableArea, string templateFilePath, string customData)
         {
             var pages = new List<Visual>();
+            var template = File.ReadAllText(templateFilePath);
             for (var number = 1; number <= 2; number++)
             {
-                FrameworkElement page;
-                using (var template = File.OpenRead(templateFilePath))
-                    page = (FrameworkElement)XamlReader.Load(template);
+                var page = (FrameworkElement)XamlReader.Parse(template);
                 ((ContentControl)page.FindName("PageContent")).Content = "Sample page " + number;
                 ((TextBlock)page.FindName("Note")).Text = customData;
                 page.Measure(pagePrintableArea);
