@@ -69,10 +69,10 @@ namespace Printing.View
             previewProgress.Visibility = Visibility.Visible;
             SetControlsEnabled(false);
 
-            var dataloadSuccess = false;
+            bool? dataloadSuccess = null;
             // The cursor is captured before it is switched to Wait, so the completion handler can
-            // restore it.
-            var previousCursor = this.Cursor;
+            // restore it; a Wait cursor left by a refresh still running is not kept as the previous one.
+            var previousCursor = this.Cursor == Cursors.Wait ? null : this.Cursor;
             Core.Utils.ThreadUtil.ExecuteInUiThread(() => this.Cursor = Cursors.Wait, System.Windows.Threading.DispatcherPriority.Normal);
 
             var watch = new Stopwatch();
@@ -87,8 +87,8 @@ namespace Printing.View
             {
                 var safeguard = 0ul;
                 // Each pass sleeps 200 ms, so 180000 passes allow up to 36000 s (10 hours) before
-                // the wait gives up and the completion handler runs anyway.
-                while (!printDialogVm.IsDataLoaded)
+                // the wait gives up and the completion handler runs anyway; a failed load ends it at once.
+                while (!printDialogVm.IsDataLoaded && dataloadSuccess != false)
                 {
                     Thread.Sleep(200);
                     safeguard = safeguard + 1;
@@ -103,8 +103,8 @@ namespace Printing.View
                 // This codes will be run on UI thread, hence it will not hang the UI.
                 // But avoid doing too much work here.
                 printDialogVm.RefreshVisuals();
-                // Controls are re-enabled after the wait ends, whether the data finished loading
-                // or the safeguard ran out.
+                // Controls are re-enabled after the wait ends, whether the data finished loading,
+                // the load failed or the safeguard ran out.
                 SetControlsEnabled(true);
 
                 Core.Utils.ThreadUtil.ExecuteInUiThread(() => {

@@ -217,8 +217,9 @@ namespace Printing.ViewModel
 
 					IsDataLoaded = true;
 				}
-				catch
+				catch(Exception ex)
 				{
+					Core.Lib.BaseClass.Logger.Instance.Error("PrintDialogVm::LoadPrintData" + ex.Message);
 					IsDataLoaded = false;
 				}
 			}
