@@ -291,8 +291,8 @@ namespace Printing.View
                 {
                     // The slider value is a percentage, so 150 becomes a scale of 1.5 on both
                     // axes.
-                    dataContext.previewScaleX = newValue / 100d;
-                    dataContext.previewScaleY = newValue / 100d;
+                    dataContext.PreviewScaleX = newValue / 100d;
+                    dataContext.PreviewScaleY = newValue / 100d;
                 }
             }
         }

@@ -30,12 +30,12 @@ namespace Printing.ViewModel
 				typeof(ObservableCollection<PageSelectionVm>), typeof(PrintDialogVm),
 				new UIPropertyMetadata(new ObservableCollection<PageSelectionVm>()));
 
-		public static readonly DependencyProperty PreviewScaleXProp =
+		public static readonly DependencyProperty PreviewScaleXProperty =
 			DependencyProperty.Register("PreviewScaleX",
 				typeof(double), typeof(PrintDialogVm),
 				new UIPropertyMetadata(1.0));
 
-		public static readonly DependencyProperty PreviewScaleYProp =
+		public static readonly DependencyProperty PreviewScaleYProperty =
 			DependencyProperty.Register("PreviewScaleY",
 				typeof(double), typeof(PrintDialogVm),
 				new UIPropertyMetadata(1.0));
@@ -135,16 +135,16 @@ namespace Printing.ViewModel
 			set { SetValue(PageSelectionProperty, value); }
 		}
 
-		public double previewScaleX
+		public double PreviewScaleX
 		{
-			get { return (double)GetValue(PreviewScaleXProp); }
-			set { SetValue(PreviewScaleXProp, value); }
+			get { return (double)GetValue(PreviewScaleXProperty); }
+			set { SetValue(PreviewScaleXProperty, value); }
 		}
 
-		public double previewScaleY
+		public double PreviewScaleY
 		{
-			get { return (double)GetValue(PreviewScaleYProp); }
-			set { SetValue(PreviewScaleYProp, value); }
+			get { return (double)GetValue(PreviewScaleYProperty); }
+			set { SetValue(PreviewScaleYProperty, value); }
 		}
 
 		public IPrintable PrintableModule
