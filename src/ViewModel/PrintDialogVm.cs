@@ -23,7 +23,7 @@ namespace Printing.ViewModel
 
 		public static readonly DependencyProperty CustomDataProperty =
 			DependencyProperty.Register("CustomData", typeof(string), typeof(PrintDialogVm),
-				new UIPropertyMetadata("", new PropertyChangedCallback(CustomDataChanged)));
+				new UIPropertyMetadata("", CustomDataChanged));
 
 		public static readonly DependencyProperty PageSelectionProperty =
 			DependencyProperty.Register("PageSelection",
@@ -73,7 +73,7 @@ namespace Printing.ViewModel
 
 			AvailableTemplates = new ObservableCollection<string>();
 
-			var directoryInfo = new DirectoryInfo(Path.Combine(currentAssemblyDirectoryName,@"PrintTemplates"));
+			var directoryInfo = new DirectoryInfo(Path.Combine(currentAssemblyDirectoryName, TemplatePath));
 
 			var fileInfos = directoryInfo.GetFiles("*.xaml");
 
@@ -204,7 +204,7 @@ namespace Printing.ViewModel
 
 				// Templates are resolved beside the program, not in the working directory, so the
 				// dialog finds them whatever the start folder.
-				var filePath = Path.Combine(currentAssemblyDirectoryName,@"PrintTemplates");
+				var filePath = Path.Combine(currentAssemblyDirectoryName, TemplatePath);
 
 				filePath = Path.Combine(filePath, TemplateFile);
 
@@ -235,7 +235,7 @@ namespace Printing.ViewModel
 		{
 			// The query is lazy and is enumerated twice, once by Count and once by ToList, so the
 			// selection is read twice.
-			var pageSelection = PageSelection.Cast<PageSelectionVm>()
+			var pageSelection = PageSelection
 				.Where(ps => ps.IsSelected).Select(ps => ps.PageImage);
 
 			if(pageSelection.Count() == 0)
@@ -265,8 +265,8 @@ namespace Printing.ViewModel
 		{
 			if(PrintableModule == null) return;
 
-			// Rebuilds the page list from the last loaded pages; each entry starts unselected
-			// unless PageSelectionVm defaults otherwise.
+			// Rebuilds the page list from the last loaded pages; each entry starts selected, as
+			// PageSelectionVm defaults.
 			PageSelection.Clear();
 
 			foreach(var visual in _visuals)
