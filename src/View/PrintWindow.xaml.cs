@@ -29,13 +29,12 @@ namespace Printing.View
             var printers = PrinterSettings.InstalledPrinters;
             for (var i = 0; i < printers.Count; i++)
             {
-                var printer = printers[i];
-                cmbPrinters.Items.Add(printer);
+                cmbPrinters.Items.Add(printers[i]);
             }
 
             // The default queue is matched to the combo items by name, and the using block
             // disposes the queue once the lookup is done.
-            using (var queue = (PrintQueue)LocalPrintServer.GetDefaultPrintQueue())
+            using (var queue = LocalPrintServer.GetDefaultPrintQueue())
             {
                 if (cmbPrinters != null)
                 {
@@ -98,7 +97,7 @@ namespace Printing.View
                     }
                 }
             };
-            bg.RunWorkerCompleted += (o, r) =>
+            bg.RunWorkerCompleted += (o, e) =>
             {
                 // This codes will be run on UI thread, hence it will not hang the UI.
                 // But avoid doing too much work here.
@@ -197,18 +196,18 @@ namespace Printing.View
         {
             // The slider clamps to its 10 to 200 range, so repeated clicks stop at the bounds in
             // steps of SmallChange (10).
-            slider1.Value -= slider1.SmallChange;
+            sliderZoom.Value -= sliderZoom.SmallChange;
         }
         private void btnZoomPlus_Click(object sender, RoutedEventArgs e)
         {
-            slider1.Value += slider1.SmallChange;
+            sliderZoom.Value += sliderZoom.SmallChange;
         }
 
         private void SetControlsEnabled(bool isEnabled)
         {
             this.btnPrintSettings.IsEnabled = isEnabled;
             this.btnZoomMinus.IsEnabled = isEnabled;
-            this.slider1.IsEnabled = isEnabled;
+            this.sliderZoom.IsEnabled = isEnabled;
             this.cmbTemplates.IsEnabled = isEnabled;
             this.btnContentRefresh.IsEnabled = isEnabled;
             this.cmbPrinters.IsEnabled = isEnabled;
@@ -280,7 +279,7 @@ namespace Printing.View
                 cmbPrinters.SelectedIndex = i;
             }
         }
-        private void slider1_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        private void sliderZoom_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             if (sender is Slider)
             {

@@ -297,7 +297,7 @@ namespace Printing.ViewModel
             if ( _printingInvokeArgs.HideFreeComment )
             {
                 pd.lblCustomNote.Visibility = Visibility.Hidden;
-                pd.textBox1.Visibility = Visibility.Hidden;
+                pd.txtCustomNote.Visibility = Visibility.Hidden;
             }
         }
     }
