@@ -123,13 +123,13 @@ namespace Printing.ViewModel
             action?.Invoke( pd );
             // A null owner falls back to the main window, so the dialog always has an owner and
             // stays in front of it.
-            var o = owner ?? Helpers.MainWindow;
+            var ownerWindow = owner ?? Helpers.MainWindow;
             pd.RefreshView();
             pd.Title = title;
-            pd.Owner = o;
+            pd.Owner = ownerWindow;
             // Activating the owner first brings the application forward before the modal dialog
             // opens.
-            o.Activate();
+            ownerWindow.Activate();
             pd.ShowDialog();
         }
 
@@ -190,7 +190,7 @@ namespace Printing.ViewModel
             worker.WorkerSupportsCancellation = true;
 
             worker.DoWork += DoWork;
-            worker.RunWorkerCompleted += workerCompleted;
+            worker.RunWorkerCompleted += WorkerCompleted;
             worker.RunWorkerAsync();
             return;
 
@@ -206,9 +206,9 @@ namespace Printing.ViewModel
             }
 
 
-            void workerCompleted( object s, RunWorkerCompletedEventArgs args )
+            void WorkerCompleted( object s, RunWorkerCompletedEventArgs args )
             {
-                worker.RunWorkerCompleted -= workerCompleted;
+                worker.RunWorkerCompleted -= WorkerCompleted;
                 worker.Dispose();
                 worker = null;
             }
